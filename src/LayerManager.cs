@@ -1,4 +1,7 @@
 using UnityEngine;
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
 
 public class LayerManager : MonoBehaviour
 {
@@ -29,19 +32,37 @@ public class LayerManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only looks the layer up; the result is discarded and nothing is created.
+    /// Puts a missing layer into the first empty user layer (8 to 31) of the TagManager.
     /// </summary>
     public static void CreateLayerIfNotExists(string layerName)
     {
         // Check if the layer already exists
-        IsLayerExists(layerName);
+        if (IsLayerExists(layerName)) { return; }
+
+#if UNITY_EDITOR
+        SerializedObject tagManager = new SerializedObject(AssetDatabase.LoadAllAssetsAtPath("ProjectSettings/TagManager.asset")[0]);
+        SerializedProperty layers = tagManager.FindProperty("layers");
+
+        for (int i = 8; i < 32; i++)
+        {
+            SerializedProperty layer = layers.GetArrayElementAtIndex(i);
+
+            if (string.IsNullOrEmpty(layer.stringValue))
+            {
+                layer.stringValue = layerName;
+                tagManager.ApplyModifiedProperties();
+                return;
+            }
+        }
+
+        Debug.LogWarning("No empty layer left for " + layerName + ".");
+#endif
     }
 
     // Check if a layer with the given name exists
     private static bool IsLayerExists(string layerName)
     {
-        // Checks indices 0 to 30; index 31 is never examined.
-        for (int i = 0; i < 31; i++) // Unity supports up to 32 layers
+        for (int i = 0; i < 32; i++) // Unity supports up to 32 layers
         {
             string name = LayerMask.LayerToName(i);
             

@@ -163,7 +163,7 @@ public static class Game
         GameObject bar = Get<GameObject>(enemy, "_healthBarInstance");
         return $"player {Player.transform.position} health {player.Health.CurrentHealth} lives {player.Health.LivesRemaining} aiming {player.IsAiming} "
             + $"projectile {(player.CurrentProjectile ? player.CurrentProjectile.name : "-")} | enemy {(Enemy.activeSelf ? "" : "gone, ")}health {enemy.CurrentHealth} bar {(bar.activeSelf ? "shown" : "hidden")} "
-            + $"{Get<TextMeshProUGUI>(enemy, "_healthPercentageUI").text} | paused {GameManager.Singleton.IsPaused} | camera {Camera.transform.rotation.eulerAngles} "
+            + $"{Get<TextMeshProUGUI>(enemy, "_healthPercentageUI").text} | paused {GameManager.Singleton.IsPaused} cutscene {Director.Singleton.Dir.state} | camera {Camera.transform.rotation.eulerAngles} "
             + $"look {Camera.GetComponent<CinemachineInputAxisController>().enabled} | door tracks {(Door.GetComponent<Interactor>().ObjectsInRadius[0] ? "Player" : "-")} | "
             + string.Join(", ", UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Select(t => t.gameObject.name).Where(n => n.EndsWith("(Clone)") && !n.StartsWith("Health"))
                 .GroupBy(n => n).Select(g => g.Count() + " " + g.Key));

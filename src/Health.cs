@@ -92,15 +92,13 @@ public class Health : MonoBehaviour
 
     public bool _print;
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         Director.Singleton.Dir.played -= DisableStats;
     }
 
     void Start()
     {
-        // Subscribed in Start but removed in OnDisable, so disabling and re-enabling the object
-        // leaves it unsubscribed.
         Director.Singleton.Dir.played += DisableStats;
 
         _currentHealth = _maxHealth;
@@ -210,14 +208,14 @@ public class Health : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds nothing once health reaches _maxHealth; below that the full amount is added with no
-    /// cap, so 9 of 10 plus 5 gives 14.
+    /// Adds nothing once health reaches _maxHealth; below that the amount is added up to
+    /// _maxHealth, so 9 of 10 plus 5 gives 10.
     /// </summary>
     public void AddHealth(int amount)
     {
         if (_currentHealth <= _maxHealth - 1)
         {
-            _currentHealth += amount;
+            _currentHealth = Math.Min(_currentHealth + amount, _maxHealth);
         }
     }
 
@@ -330,6 +328,8 @@ public class Health : MonoBehaviour
     {
         _currentHealth = _maxHealth;
         _isDead = false;
+        _isStunned = false;
+        _canTakeDamage = true;
     }
 
     /// <summary>
@@ -378,7 +378,7 @@ public class Health : MonoBehaviour
     /// </summary>
     public void TakeDamage(int damage, Vector3 contactPoint, Vector3 direction, float power, float recoverTime)
     {
-        if (_isInvinsible) { return; }
+        if (_isInvinsible || _isDead) { return; }
 
         _stunRecoverTime = _recoverStunSoft;
 

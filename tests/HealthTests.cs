@@ -83,9 +83,18 @@ public class HealthTests
         Game.Run("wait 1.3");
         Assert.Equal(1, Active("Smoke Poof"));
         Assert.False(Game.Enemy.activeSelf);
+        Game.Run("hit enemy 3 1");
+        Assert.Equal(0, enemy.CurrentHealth);
         enemy.Revive();
         Assert.False(enemy.IsDead);
         Assert.Equal(10, enemy.CurrentHealth);
+        Game.Enemy.SetActive(true);
+        Game.Run("hit enemy 12 12");
+        Game.Run("wait 1.8");
+        enemy.Revive();
+        Game.Enemy.SetActive(true);
+        Game.Run("hit enemy 3 1");
+        Assert.Equal(7, enemy.CurrentHealth);
 
         Health player = Game.Set(Game.Player.GetComponent<Health>(), "_maxHealth", 0);
         Game.Run("hit player 12 1");
@@ -93,14 +102,14 @@ public class HealthTests
     }
 
     [Fact]
-    public void HealAddsBelowMaxAndNothingAtMax()
+    public void HealAddsBelowMaxUpToMax()
     {
         Game.Start();
         Game.Run("hit player 3 1");
+        Game.Run("heal player 2");
+        Assert.Equal(9, Game.Player.GetComponent<Health>().CurrentHealth);
         Game.Run("heal player 5");
-        Assert.Equal(12, Game.Player.GetComponent<Health>().CurrentHealth);
-        Game.Run("heal player 5");
-        Assert.Equal(12, Game.Player.GetComponent<Health>().CurrentHealth);
+        Assert.Equal(10, Game.Player.GetComponent<Health>().CurrentHealth);
     }
 
     [Fact]

@@ -105,7 +105,7 @@ public class Health : MonoBehaviour
         _livesRemaining = _maxLife;
         // Loot threshold for randomized drops, in [1, _maxHealth - 1); with _maxHealth of 10 it
         // falls between 1 and 8.
-        _lootIndex = UnityEngine.Random.Range(1, (_maxHealth - 1));
+        _lootIndex = UnityEngine.Random.Range(1, _maxHealth - 1);
 
         if (_showInHUD)
         {
@@ -159,7 +159,7 @@ public class Health : MonoBehaviour
         }
 
         // A zero _maxHealth gives NaN or infinity here; 37 of 50 gives 74.0%.
-        float currentPercentage = ((float)_currentHealth / (float)_maxHealth) * 100f;
+        float currentPercentage = ((float)_currentHealth / _maxHealth) * 100f;
 
         if (_showInHUD && _healthPercentageUI != null)
         {
@@ -275,9 +275,6 @@ public class Health : MonoBehaviour
         }
 
         _isDead = true;
-
-        Activator _activator = null;
-        TryGetComponent(out _activator);
 
         // Death listeners always receive a health of 0, since it was zeroed above.
         _onDeath?.Invoke(_currentHealth, point, direction, power);

@@ -36,7 +36,7 @@ public class InputManager : MonoBehaviour
             if (_singleton == null)
             {
                 Debug.Log("Missing Input Manager in scene!");
-            };
+            }
             return _singleton;
         }
         private set => _singleton = value;
@@ -141,9 +141,9 @@ public class InputManager : MonoBehaviour
         bool anyTouchOnValidArea = false;
         bool anyTouchDetected = false;
 
-        if (UnityEngine.InputSystem.Touchscreen.current != null)
+        if (Touchscreen.current != null)
         {
-            foreach (var touch in UnityEngine.InputSystem.Touchscreen.current.touches)
+            foreach (var touch in Touchscreen.current.touches)
             {
                 if (touch.press.isPressed)
                 {
